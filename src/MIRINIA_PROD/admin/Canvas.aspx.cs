@@ -1,0 +1,24 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using framework_library;
+using framework_business;
+
+public partial class Admin_Canvas : System.Web.UI.Page
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (!utils.verifySession("user")) Response.Redirect("/admin", false);
+        else
+        {
+            if (!Page.IsPostBack)
+            {
+                if (!handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
+            }
+        }
+    }
+}
