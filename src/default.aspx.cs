@@ -115,8 +115,8 @@ public partial class _Default : System.Web.UI.Page {
         }
     }
     private void SetHomePromotions() {
-        PlaceHolder lblHtmlPromotion = (PlaceHolder)this.Page.FindControl("plcPromotion");
-        Panel pnlHtmlPromotion = (Panel)this.Page.FindControl("pnlPromotion");
+        PlaceHolder lblHtmlPromotion = this.plcPromotion;
+        Panel pnlHtmlPromotion = this.pnlPromotion;
 
         if (lblHtmlPromotion != null && pnlHtmlPromotion != null) {
             ArrayList aPromotions = xData.GetTypedByCriteriaSpecific("recId", typeof(oPromotion), "isActive,showOnHome,startDate,endDate", "1,1,~<=" + DateTime.Now.ToShortDateString() + ",~>=" + DateTime.Now.ToShortDateString(), "endDate", "pal_", false);
