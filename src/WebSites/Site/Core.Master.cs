@@ -913,7 +913,7 @@ public partial class Core : System.Web.UI.MasterPage
           em.fromAddress = s.communicationEmail;
           em.toAddress = u.email;
           em.Body = content;
-          em.Subject = ConfigurationManager.AppSettings["WebAddy"].Replace("{content}", subject);
+          em.Subject = ConfigurationManager.AppSettings["subject"].Replace("{content}", subject);
 
           if (communication.SendAnEmail(em, s.sendingEmailName))
           {
