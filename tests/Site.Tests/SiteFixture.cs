@@ -83,9 +83,15 @@ public sealed class SiteFixture : IDisposable
         NewClient().Get("/home");
     }
 
-    /// <summary>The mails in the pickup folder that contain the text.</summary>
+    /// <summary>The mails in the pickup folder (headers and decoded body) that contain the text.</summary>
     public List<string> Mails(string contains) =>
-        Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(File.ReadAllText).Where(m => m.Contains(contains)).ToList() : new List<string>();
+        Directory.Exists(MailDir) ? Directory.GetFiles(MailDir).Select(Decode).Where(m => m.Contains(contains)).ToList() : new List<string>();
+
+    static string Decode(string file)
+    {
+        string[] parts = File.ReadAllText(file).Split(new[] { "\r\n\r\n", "\n\n" }, 2, StringSplitOptions.None);
+        return parts[0] + "\n\n" + (parts[0].Contains("base64") ? System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(parts[1])) : parts[1]);
+    }
 
     public void Dispose()
     {
