@@ -22,7 +22,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
             if (utils.verifySession("user"))
             {
                 oUser sessionUser = (oUser)Session["user"];
-                if (sessionUser.userType == pNums.UserType.admin.GetHashCode())
+                if (sessionUser.userType == pNums.UserType.SuperAdmin.GetHashCode())
                 {
                     if (setup.code == sessionUser.customerCode)
                     {
@@ -57,14 +57,14 @@ public partial class Admin_SignIn : System.Web.UI.Page
                     isSetup = true,
                     recId = -1,
                     isActive = true,
-                    userType = pNums.UserType.admin.GetHashCode()
+                    userType = pNums.UserType.SuperAdmin.GetHashCode()
                 };
                 Session["user"] = usrEvolution;
                 login = true;
             }
             else
             {
-                encryption enc = new encryption("<PASSWORD_ENCRYPTION_KEY>");
+                encryption enc = new encryption("YOUR_ENCRYPTION_KEY");
                 string pEmail = txtEmail.Value;
                 string pPassword = enc.encryptValue(txtPassword.Value);
 
@@ -203,7 +203,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
             foreach (oUser clsUser in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "isActive,email,customerCode", "1," + txtResetEmail.Value + "," + setup.code, "", "pal_", true))
             {
                 userExist = true;
-                encryption enc = new encryption("<RESET_ENCRYPTION_KEY>");
+                encryption enc = new encryption("YOUR_RESET_KEY");
                 clsUser.isReset = true;
                 clsUser.resetCode = utils.RandomString(6, true);
                 clsUser.dateUpdated = DateTime.Now;
@@ -215,7 +215,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
                     oEmail email = new oEmail();
                     string template = string.Empty;
                     string templateName = string.Empty;
-                    foreach (oTemplate clsTemplate in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", pNums.TemplateType.email.GetHashCode().ToString(), "", "pal_", false))
+                    foreach (oTemplate clsTemplate in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", pNums.TemplateType.Email.GetHashCode().ToString(), "", "pal_", false))
                     {
                         if (clsTemplate.templateName.ToLower().Contains("reset"))
                         {
@@ -233,7 +233,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
                     email.fromAddress = cnSetup.communicationEmail;
                     email.toAddress = clsUser.email;
                     email.Body = template;
-                    email.Subject = ConfigurationManager.AppSettings["WebAddy"].Replace("{content}", templateName);
+                    email.Subject = ConfigurationManager.AppSettings["subject"].Replace("{content}", templateName);
                     if (communication.SendAnEmail(email, cnSetup.sendingEmailName))
                     {
                         lblResultReset.Visible = true;
