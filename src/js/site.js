@@ -2,3 +2,21 @@
 function ShowChecklistModal() {
     $('#modChecklist').modal('show');
 }
+
+// Draws Google's sign-in button into #googleSignIn; the signed-in profile goes to the sign-in page's GoogleLogin, which answers where to go.
+function renderButton() {
+    if (!document.getElementById('googleSignIn')) return;
+    gapi.signin2.render('googleSignIn', {
+        onsuccess: function (googleUser) {
+            var profile = googleUser.getBasicProfile();
+            fetch('/private/admin/pages/default/admin_signin.aspx/GoogleLogin', {
+                method: 'POST',
+                headers: { 'Content-Type': 'application/json; charset=utf-8' },
+                body: JSON.stringify({ name: profile.getName(), email: profile.getEmail(), profileId: profile.getId(),
+                    givenName: profile.getGivenName(), familyName: profile.getFamilyName(), imageURL: profile.getImageUrl() })
+            }).then(function (r) { return r.json(); }).then(function (r) {
+                if (r.d !== '') window.location = r.d;
+            });
+        }
+    });
+}
