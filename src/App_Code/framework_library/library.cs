@@ -5,9 +5,11 @@ using System.IO;
 using System.Net.Configuration;
 using System.Net.Mail;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Web;
 using System.Web.Hosting;
 using framework_business;
@@ -76,6 +78,10 @@ namespace framework_library
     {
         public static void HandleException(string module, string method, Exception ex, object user, bool log)
         {
+            // Response.Redirect(url) and Response.End() end the page with a ThreadAbortException: no fault, so it goes on
+            // unlogged, before the caller's Response.Redirect("/error", false) can replace the redirect already made.
+            if (ex is ThreadAbortException)
+                ExceptionDispatchInfo.Capture(ex).Throw();
             if (!log)
                 return;
             oExceptions e = new oExceptions();
