@@ -71,7 +71,7 @@ public class AdminTests(SiteFixture site)
 
         string mail = site.Mails("forgot.admin@test.example").Single();
         Assert.Contains("Subject: Northwind Software - Password Reset", mail);
-        string link = Regex.Match(mail.Replace("=\r\n", "").Replace("=3D", "="), @"/reset\.aspx\?q=[^""\s]+").Value;
+        string link = Regex.Match(mail, @"/reset\.aspx\?q=[^""\s]+").Value;
         Assert.Contains("Choose a new password", site.NewClient().Get(link).Body);
     }
 
