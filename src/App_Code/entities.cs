@@ -176,6 +176,24 @@ public class oSurfaceFieldData
     public bool surfaceFieldValueBool;
 }
 
+/// <summary>What the Canvas page hands on (session, view state) to load a surface app's control.</summary>
+[Serializable]
+public class oSurfaceControlParcel
+{
+    public string ControlPath = string.Empty;
+    public string ID = string.Empty;
+    public oSurface SurfaceApp;
+    public oSurfaceItem SurfaceAppItem;
+    public int SurfaceAppItemId;
+    public int ParentSurfaceId;
+    public int ParentSurfaceItemId;
+    public bool IsChildSurface;
+    public bool IsSubChildSurface;
+    public bool IsClone;
+    public bool IsView;
+    public bool IsNew;
+}
+
 public class oSubscriber
 {
     public int recId;

@@ -1,0 +1,5 @@
+<%@ Control Language="C#" Inherits="framework_business.SurfaceBase" %>
+<asp:Panel ID="pnlSurfaceFieldModal" runat="server">
+    <h4>Field settings</h4>
+</asp:Panel>
+{SurfaceFields}
