@@ -125,6 +125,41 @@ namespace framework_business
             return dt;
         }
 
+        /// <summary>The number of the surface's items (GetSurfaceData's rows), narrowed to itemId and to the comma list itemsList when given.</summary>
+        public static int GetSurfaceDataCount(int surfaceId, int itemId, string itemsList)
+        {
+            return NarrowSurfaceData(GetSurfaceData(surfaceId, false), itemId, itemsList).Count;
+        }
+
+        /// <summary>A page of the surface's items narrowed as the count does, holding searchValue in any column, ordered by sortColumn
+        /// ("name asc|desc", none when empty), length rows from start (all when length is -1). userId narrows nothing.</summary>
+        public static DataTable GetSurfaceDataPaged(int surfaceId, int start, int length, string sortColumn, string searchValue, int userId, int itemId, string itemsList)
+        {
+            DataTable dt = GetSurfaceData(surfaceId, false), found = dt.Clone();
+            foreach (DataRow dr in NarrowSurfaceData(dt, itemId, itemsList))
+                if (string.IsNullOrEmpty(searchValue) || Array.Exists(dr.ItemArray, v => v.ToString().IndexOf(searchValue, StringComparison.OrdinalIgnoreCase) >= 0))
+                    found.ImportRow(dr);
+            if (!string.IsNullOrEmpty(sortColumn))
+            {
+                found.DefaultView.Sort = sortColumn;
+                found = found.DefaultView.ToTable();
+            }
+            DataTable page = found.Clone();
+            for (int i = start; i < found.Rows.Count && (length < 0 || i < start + length); i++)
+                page.ImportRow(found.Rows[i]);
+            return page;
+        }
+
+        static List<DataRow> NarrowSurfaceData(DataTable dt, int itemId, string itemsList)
+        {
+            List<string> items = new List<string>(Array.ConvertAll(itemsList.Split(','), i => i.Trim()));
+            List<DataRow> rows = new List<DataRow>();
+            foreach (DataRow dr in dt.Rows)
+                if ((itemId == 0 || dr["recId"].ToString() == itemId.ToString()) && (itemsList == string.Empty || items.Contains(dr["recId"].ToString())))
+                    rows.Add(dr);
+            return rows;
+        }
+
         internal static ArrayList Select(string connection, Type type, string fields, string values, string orderBy, string prefix, bool begins)
         {
             List<SqliteParameter> args = new List<SqliteParameter>();
