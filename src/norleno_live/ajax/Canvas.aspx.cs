@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.IO;
 using System.Drawing.Imaging;
-using AjaxControlToolkit;
 using System.Web.Script.Serialization;
 using System.Reflection;
 using System.Web.Services;
@@ -80,6 +79,55 @@ public partial class Canvas : System.Web.UI.Page
         if (!Page.IsPostBack)
         {
             framework_library.utils.validateFolder(Server.MapPath(taskImagePath));
+        }
+    }
+
+    private void LoadActiveCanvasControl(bool isPostBack)
+    {
+        try
+        {
+            if (!isPostBack)
+            {
+                ArrayList _canvases = xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "name,isActive", handler.GetRoutedData("canvas-title") + ",1");
+                foreach (oCanvas _canvas in _canvases)
+                {
+                    CanvasId = _canvas.recId;
+                    divCanvanHeading.InnerText = _canvas.name;
+
+                    ArrayList _surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", _canvas.surfaceId.ToString());
+                    foreach (oSurface _surface in _surfaces)
+                    {
+                        ArrayList _mods = xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", pNums.Module.Surfaces.GetHashCode().ToString());
+                        foreach (oModule _mod in _mods)
+                        {
+                            surfaceHandler.BuildSurfaceAppTemplate(_surface, controlPath + _mod.control, surfacePath, false);
+                            break;
+                        }
+
+                        oSurfaceControlParcel _parcel = new oSurfaceControlParcel();
+                        _parcel.ControlPath = surfacePath + _surface.name + ".ascx";
+                        _parcel.ID = "ucSurface" + _surface.recId;
+                        _parcel.SurfaceApp = _surface;
+                        _parcel.IsNew = true;
+
+                        ActiveApp = _parcel.ControlPath;
+                        ActiveParcel = _parcel;
+                        break;
+                    }
+                    break;
+                }
+            }
+
+            if (ActiveParcel != null)
+            {
+                Session["SurfaceControlParcel"] = ActiveParcel;
+                Session["InlineApp"] = ActiveParcel.SurfaceApp;
+            }
+        }
+        catch (Exception _ex)
+        {
+            framework_library.exception.HandleException("Canvas:", MethodInfo.GetCurrentMethod().Name, _ex, Session["user"], true);
+            Response.Redirect("/error", false);
         }
     }
 
@@ -403,6 +451,24 @@ public partial class Canvas : System.Web.UI.Page
     [System.Web.Services.WebMethod]
     public static void SaveAudio(string Url, string Filename)
     {
+        try
+        {
+            string pathMain = HttpContext.Current.Server.MapPath(taskImagePath) + Filename;
+            //Convert the data URL's Base64 part to Byte Array.
+            byte[] data = Convert.FromBase64String(Url.Substring(Url.IndexOf(",") + 1));
+            using (FileStream fs = new FileStream(pathMain, FileMode.Create))
+            {
+                using (BinaryWriter bw = new BinaryWriter(fs))
+                {
+                    bw.Write(data);
+                    bw.Close();
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            framework_library.exception.HandleException("Canvas:", "SaveAudio", ex, "", true);
+        }
     }
 
     [WebMethod]
@@ -473,7 +539,7 @@ public partial class Canvas : System.Web.UI.Page
 
             result.draw = input.Draw;
             result.recordsTotal = _totalCount;
-            result.recordsFiltered = _dtSurface.Rows.Count;
+            result.recordsFiltered = xData.GetSurfaceDataPaged(_surfaceId, 0, -1, string.Empty, _searchValue, handler.ReturnUser().recId, _itemId, _itemsList).Rows.Count;
 
             List<string> columnNames = new List<string>();
             foreach (DataColumn dc in _dtSurface.Columns)
