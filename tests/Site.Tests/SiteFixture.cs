@@ -38,7 +38,7 @@ public sealed class SiteFixture : IDisposable
         for (DateTime until = DateTime.Now.AddMinutes(5); ; Thread.Sleep(1000))
         {
             try { if (new Client(this).Get("/home").Status == HttpStatusCode.OK) break; }
-            catch (HttpRequestException) { }
+            catch (AggregateException) { }
             if (DateTime.Now > until || server.HasExited) throw new Exception("The site did not start.");
         }
     }
