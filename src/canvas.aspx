@@ -7,7 +7,7 @@
     <% if (ActiveApp != string.Empty) { %>
     <script>
         $.ajax({ type: 'POST', url: '/canvas.aspx/LoadUserControl', data: JSON.stringify({ message: '' }), contentType: 'application/json; charset=utf-8', dataType: 'json',
-            success: function (r) { $('#divActiveApp').html(r.d); } });
+            success: function (r) { $('#divActiveApp').append($.parseHTML(r.d)); } });
     </script>
     <% } %>
 </asp:Content>
