@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Text;
 using System.Web;
@@ -65,7 +66,7 @@ namespace framework_business
 
     public static class surfaceHandler
     {
-        /// <summary>Writes outputPath + surface.name + ".ascx" from the template with a row per field in sequence in place of {SurfaceFields};
+        /// <summary>Writes outputPath + surface.name + ".ascx" from the template with a row per field, under its parent in sequence, in place of {SurfaceFields};
         /// an existing file stays unless overwrite.</summary>
         public static void BuildSurfaceAppTemplate(oSurface surface, string templatePath, string outputPath, bool overwrite)
         {
@@ -76,14 +77,22 @@ namespace framework_business
                 return;
 
             StringBuilder rows = new StringBuilder();
-            foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surface.recId.ToString(), "sequence"))
-            {
-                string tag = field.surfaceFieldTypeId == pNums.FieldType.Checkbox.GetHashCode() ? "asp:CheckBox" : "asp:TextBox";
-                rows.AppendLine("<div><label>" + HttpUtility.HtmlEncode(field.surfaceFieldDisplay) + "</label> <" + tag + " ID=\"" + field.surfaceFieldName + "\" runat=\"server\" /></div>");
-            }
+            AppendFieldRows(rows, xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surface.recId.ToString(), "sequence"), 0);
 
             string content = utils.ConvertHTMLFiletoString(HostingEnvironment.MapPath(templatePath));
             utils.ConvertStringtoHTMLFile(content.Replace("{SurfaceFields}", rows.ToString()), file);
+        }
+
+        /// <summary>Appends a row for each field under parentId in sequence, each followed by the rows of its own children.</summary>
+        static void AppendFieldRows(StringBuilder rows, ArrayList fields, int parentId)
+        {
+            foreach (oSurfaceField field in fields)
+                if (field.parentId == parentId)
+                {
+                    string tag = field.surfaceFieldTypeId == pNums.FieldType.Checkbox.GetHashCode() ? "asp:CheckBox" : "asp:TextBox";
+                    rows.AppendLine("<div><label>" + HttpUtility.HtmlEncode(field.surfaceFieldDisplay) + "</label> <" + tag + " ID=\"" + field.surfaceFieldName + "\" runat=\"server\" /></div>");
+                    AppendFieldRows(rows, fields, field.recId);
+                }
         }
     }
 }
