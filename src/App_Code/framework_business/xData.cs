@@ -103,7 +103,7 @@ namespace framework_business
         public static DataTable GetSurfaceData(int surfaceId, bool includeDeleted)
         {
             DataTable dt = new DataTable();
-            dt.Columns.Add("recId");
+            dt.Columns.Add("recId", typeof(int));
             Dictionary<int, oSurfaceField> fields = new Dictionary<int, oSurfaceField>();
             foreach (oSurfaceField f in GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId", surfaceId.ToString(), "sequence"))
             {
