@@ -65,19 +65,17 @@ public class CanvasTests(SiteFixture site)
     }
 
     [Fact]
-    public void LoadUserControlTakesTheParcelOnceButCannotRenderFormlessOnThisHost()
+    public void LoadUserControlRendersTheSurfaceInputsAndTakesTheParcelOnce()
     {
-        CanvasWithSurface("LoadApp");
+        int surfaceId = CanvasWithSurface("LoadApp");
         Client client = site.NewClient();
         client.Get("/pages/LoadApp");
 
-        // The control loads and reloads; the ScriptManager that the method adds to its form-less page fails to render here.
+        string html = System.Text.Json.JsonDocument.Parse(client.Call("/canvas.aspx/LoadUserControl", "{\"message\":\"\"}")).RootElement.GetProperty("d").GetString();
+        Assert.Contains($"<input type=\"text\" name=\"ucSurface{surfaceId}$fName\"", html);
+        Assert.Contains($"type=\"checkbox\" name=\"ucSurface{surfaceId}$fOk\"", html);
+        Assert.DoesNotContain("Field settings", html);
         Assert.Equal("{\"d\":\"\"}", client.Call("/canvas.aspx/LoadUserControl", "{\"message\":\"\"}"));
-        Assert.Contains("ScriptManager.Render", LastException("LoadUserControl"));
-
-        string count = site.Sql("SELECT count(*) FROM pal_Exceptions WHERE method = 'LoadUserControl'");
-        Assert.Equal("{\"d\":\"\"}", client.Call("/canvas.aspx/LoadUserControl", "{\"message\":\"\"}"));
-        Assert.Equal(count, site.Sql("SELECT count(*) FROM pal_Exceptions WHERE method = 'LoadUserControl'"));
     }
 
     [Fact]
@@ -100,7 +98,8 @@ public class CanvasTests(SiteFixture site)
         admin.Get("/pages/MoveApp");
         Assert.Equal("{\"d\":\"Done\"}", admin.Call("/canvas.aspx/SavePositions", json));
         Assert.Equal($"grpA_Firstname:{groupId}:1 fOk:0:2 tbl1:0:1 grpA:0:1", site.Sql(fields));
-        Assert.Contains("<div><label>First name</label> <asp:TextBox ID=\"grpA_Firstname\" runat=\"server\" /></div>", File.ReadAllText(SurfaceFile("MoveApp")));
+        // Each field follows its own group, whatever the separate series of sequences say.
+        Assert.Matches("(?s)<label>Group</label> <asp:TextBox ID=\"grpA\".*<label>First name</label> <asp:TextBox ID=\"grpA_Firstname\" runat=\"server\" />.*<label>Consent</label>", File.ReadAllText(SurfaceFile("MoveApp")));
     }
 
     [Fact]
@@ -163,19 +162,20 @@ public class CanvasTests(SiteFixture site)
         string[] names = { "Bert", "Anna", "Cara" };
         for (int i = 0; i < 3; i++)
         {
-            items[i] = Insert($"INSERT INTO pal_SurfaceItem (surfaceId, isActive, isDeleted) VALUES ({surfaceId}, 1, 0)");
+            items[i] = Insert($"INSERT INTO pal_SurfaceItem (recId, surfaceId, isActive, isDeleted) VALUES ({999 + i}, {surfaceId}, 1, 0)");
             site.Sql($"INSERT INTO pal_SurfaceFieldData (surfaceId, surfaceItemId, surfaceFieldID, surfaceFieldValueChar) SELECT {surfaceId}, {items[i]}, recId, '{names[i]}' FROM pal_SurfaceField WHERE surfaceId = {surfaceId} AND surfaceFieldName = 'fName'");
         }
         site.Sql($"INSERT INTO pal_SurfaceItem (surfaceId, isActive, isDeleted) VALUES ({surfaceId}, 1, 1)");
         site.AddUser("table-user@test.example", 3);
         Client client = site.SignIn("table-user@test.example");
-        string Call(string surface, string search, int start) => client.Call("/canvas.aspx/GetSurfaceData",
-            $"{{\"parameters\":{{\"draw\":4,\"start\":{start},\"length\":2,\"search\":{{\"value\":\"{search}\",\"regex\":false}},\"order\":[{{\"column\":1,\"dir\":\"desc\"}}]," +
+        string Call(string surface, string search, int start, int column = 1, string dir = "desc") => client.Call("/canvas.aspx/GetSurfaceData",
+            $"{{\"parameters\":{{\"draw\":4,\"start\":{start},\"length\":2,\"search\":{{\"value\":\"{search}\",\"regex\":false}},\"order\":[{{\"column\":{column},\"dir\":\"{dir}\"}}]," +
             "\"columns\":[{\"data\":0,\"name\":\"recId\"},{\"data\":1,\"name\":\"fName\"},{\"data\":2,\"name\":\"fOk\"}]}," + $"\"surface\":\"{surface}\"}}");
 
         Assert.Equal($"{{\"draw\":4,\"recordsTotal\":3,\"recordsFiltered\":3,\"data\":[[\"{items[2]}\",\"Cara\",\"\"],[\"{items[0]}\",\"Bert\",\"\"]]}}", Call(surfaceId.ToString(), "", 0));
         Assert.Contains($"\"data\":[[\"{items[1]}\",\"Anna\",\"\"]]", Call(surfaceId.ToString(), "", 2));
         Assert.Contains($"\"recordsFiltered\":1,\"data\":[[\"{items[0]}\",\"Bert\",\"\"]]", Call(surfaceId.ToString(), "ER", 0));
+        Assert.Contains("\"data\":[[\"999\",\"Bert\",\"\"],[\"1000\",\"Anna\",\"\"]]", Call(surfaceId.ToString(), "", 0, 0, "asc"));
         Assert.Equal("{\"d\":null}", Call("TableApp", "", 0));
     }
 
