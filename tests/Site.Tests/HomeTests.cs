@@ -63,8 +63,15 @@ public class HomeTests(SiteFixture site)
             Assert.DoesNotContain("btnAddTask", site.SignIn("customer@test.example").Get("/home").Body);
             Client admin = site.SignIn("clinic@test.example");
             admin.Get("/home");
-            Page page = admin.Post("btnAddTask");
-            Assert.Matches(@"CaptureSnapshot\('canvas-1_tmp\d{16}'\);", page.Body);
+            string name = System.Text.RegularExpressions.Regex.Match(admin.Post("btnAddTask").Body, @"CaptureSnapshot\('(canvas-1_tmp\d{16})'\);").Groups[1].Value;
+            Assert.NotEqual("", name);
+
+            // The site is shared, so a canvas page (which also makes the folder) may have been opened first; the folder ships with the repository for a fresh site.
+            Assert.True(File.Exists(Path.Combine(site.Root, "src/upload/tasks/.gitkeep")));
+            Assert.Equal("{\"d\":\"Done\"}", admin.Call("/canvas.aspx/SaveOverlayToFile", $"{{\"overlay\":\"iVBORw0KGgo=\",\"filename\":\"{name}\"}}"));
+            string file = Path.Combine(site.Root, "src/upload/tasks", name + ".png");
+            Assert.True(File.Exists(file));
+            File.Delete(file);
         }
         finally
         {

@@ -177,9 +177,14 @@ public class PublicSiteTests(SiteFixture site)
         {
             site.SetSetup("code = 'SHOU-1'");
             site.AddUser("monthend@northwind.example", 4, "SHOU-1");
+            // The login box posts back asynchronously; the reloaded navigation must come with the answer.
+            Client a = site.NewClient();
+            a.Get("/home");
+            string delta = a.AsyncPost("upLogin", "btnLogin", ("txtEmail", "monthend@northwind.example"), ("txtPassword", "secret")).Body;
+            Assert.Contains("href=\"/pages/Reports\"", delta);
+            Assert.DoesNotContain("/pages/Hidden", delta);
+
             Client c = site.SignIn("monthend@northwind.example");
-            Assert.Contains("href=\"/pages/Reports\"", c.Last.Body);
-            Assert.DoesNotContain("/pages/Hidden", c.Last.Body);
             Assert.Contains("ShowChecklistModal();", c.Last.Body);
             Assert.Contains("Bank,reconciled", c.Last.Body);
 

@@ -110,6 +110,7 @@ public sealed class Client
 {
     readonly HttpClient http;
     public Page Last;
+    string asyncPanel;
 
     public Client(SiteFixture site)
     {
@@ -138,9 +139,19 @@ public sealed class Client
         }
         if (button.StartsWith("@")) form["__EVENTTARGET"] = Name(button.Substring(1));
         else form[Name(button)] = "x";
+        if (asyncPanel != null) { form["ctl00$ScriptManager1"] = "ctl00$" + asyncPanel + "|" + Name(button); form["__ASYNCPOST"] = "true"; }
         string action = WebUtility.HtmlDecode(Regex.Match(Last.Body, @"<form[^>]*action=""([^""]*)""").Groups[1].Value);
         Uri target = new Uri(new Uri(http.BaseAddress, Last.Path), action);
-        return Last = Send(new HttpRequestMessage(HttpMethod.Post, target) { Content = new FormUrlEncodedContent(form) }, target.PathAndQuery);
+        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, target) { Content = new FormUrlEncodedContent(form) };
+        if (asyncPanel != null) request.Headers.Add("X-MicrosoftAjax", "Delta=true");
+        return Last = Send(request, target.PathAndQuery);
+    }
+
+    /// <summary>Posts as the button's async postback of the master's UpdatePanel does; the answer is the panels' delta, not a page.</summary>
+    public Page AsyncPost(string panel, string button, params (string Name, string Value)[] fields)
+    {
+        asyncPanel = panel;
+        try { return Post(button, fields); } finally { asyncPanel = null; }
     }
 
     /// <summary>Calls a page method as page script does: JSON in, the answer's "d" out as JSON text.</summary>
