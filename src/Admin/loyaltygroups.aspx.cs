@@ -16,10 +16,8 @@ public partial class Admin_LoyaltyGroups : System.Web.UI.Page {
                 Response.Redirect("/admin", false);
             }
             else {
-                if (!this.Page.IsPostBack) {
-                    if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath)) {
-                        Response.Redirect("Admin.aspx");
-                    }
+                if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath)) {
+                    Response.Redirect("Admin.aspx");
                 }
             }
         }

@@ -18,10 +18,7 @@ public partial class Medical_Trauma : System.Web.UI.Page
             }
             else
             {
-                if (!Page.IsPostBack)
-                {
-                    if (!framework_business.handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
-                } 
+                if (!framework_business.handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
             }
         }
         catch (Exception ex)

@@ -138,6 +138,10 @@ public class AdminTests(SiteFixture site)
             foreach (string p in Guarded)
                 Assert.Equal(p + " 200", p + " " + (int)permitted.Get("/" + p + ".aspx").Status);
             Assert.Equal("0", site.Sql("SELECT count(*) FROM pal_Exceptions WHERE Exception LIKE '%ThreadAbort%'"));
+
+            permitted.Get("/Admin/banners.aspx");
+            site.Sql("DELETE FROM pal_Permission WHERE userType = 3");
+            Assert.Equal("/Admin/Admin.aspx", permitted.Post("btnSearch").Location);
         }
         finally
         {

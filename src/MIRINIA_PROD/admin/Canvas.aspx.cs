@@ -15,10 +15,7 @@ public partial class Admin_Canvas : System.Web.UI.Page
         if (!utils.verifySession("user")) Response.Redirect("/admin", false);
         else
         {
-            if (!Page.IsPostBack)
-            {
-                if (!handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
-            }
+            if (!handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
         }
     }
 }

@@ -17,10 +17,7 @@ public partial class Admin_Products : System.Web.UI.Page
             if (!utils.verifySession("user")) Response.Redirect("/admin", false);
             else
             {
-                if (!Page.IsPostBack)
-                {
-                    if (!handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
-                }
+                if (!handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
             }
         }
         catch (Exception Ex)

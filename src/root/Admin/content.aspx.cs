@@ -19,10 +19,7 @@ public partial class Admin_Content : System.Web.UI.Page
             }
             else
             {
-                if (!Page.IsPostBack)
-                {
-                    if (!framework_business.handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
-                } 
+                if (!framework_business.handler.ValidatePermission(Page.AppRelativeVirtualPath)) Response.Redirect("Admin.aspx");
             }
         }
         catch (Exception ex)

@@ -20,12 +20,9 @@ public partial class Medical_Practices : System.Web.UI.Page
             }
             else
             {
-                if (!Page.IsPostBack)
-                {
-                    bool allowTo = handler.ValidatePermission(Page.AppRelativeVirtualPath);
-                    if (!allowTo)
-                        Response.Redirect("Admin.aspx");
-                }
+                bool allowTo = handler.ValidatePermission(Page.AppRelativeVirtualPath);
+                if (!allowTo)
+                    Response.Redirect("Admin.aspx");
             }
         }
         catch (Exception exc)
