@@ -11,12 +11,12 @@ using framework_business;
 public partial class Admin : System.Web.UI.Page {
     protected void Page_Load(object sender, EventArgs e) {
         if (!utils.verifySession("user")) {
-            Response.Redirect("/admin", false);
+            Response.Redirect("/admin");
         }
         else {
             oUser cUser = (oUser)Session["user"];
             if (cUser.userType != pNums.UserType.SuperAdmin.GetHashCode()) {
-                Response.Redirect("/home", false);
+                Response.Redirect("/home");
             }
         }
     }

@@ -12,7 +12,7 @@ public partial class Medical_MedAdmins : System.Web.UI.Page {
     #region Events
     protected void Page_Load(object sender, EventArgs e) {
         if (!utils.verifySession("user")) {
-            Response.Redirect("/admin", false);
+            Response.Redirect("/admin");
         }
         else {
             if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath)) {

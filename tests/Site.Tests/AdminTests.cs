@@ -98,7 +98,9 @@ public class AdminTests(SiteFixture site)
     public void MasterSendsNobodyToSignInClosesAndLogsOut()
     {
         site.AddUser("master.admin@test.example", 5);
-        Assert.Equal("/admin", site.NewClient().Get("/medical/diagnosis.aspx").Location);
+        Page nobody = site.NewClient().Get("/medical/diagnosis.aspx");
+        Assert.Equal("/admin", nobody.Location);
+        Assert.DoesNotContain("lnkLogOut", nobody.Body);
         Client c = SignIn("master.admin@test.example");
         c.Get("/Admin.aspx?view=any");
         Assert.Matches("^http://[^/]+/Admin.aspx$", c.Post("btnClose").Location);
@@ -113,7 +115,9 @@ public class AdminTests(SiteFixture site)
         site.AddUser("landing.admin@test.example", 5);
         site.AddUser("landing.clinic@test.example", 4);
         Assert.Contains("<h2>Administration</h2>", SignIn("landing.admin@test.example").Get("/Admin.aspx").Body);
-        Assert.Equal("/home", SignIn("landing.clinic@test.example").Get("/Admin.aspx").Location);
+        Page clinic = SignIn("landing.clinic@test.example").Get("/Admin.aspx");
+        Assert.Equal("/home", clinic.Location);
+        Assert.DoesNotContain("<h2>Administration</h2>", clinic.Body);
         Assert.Equal("/admin", site.NewClient().Get("/Admin.aspx").Location);
     }
 
@@ -181,7 +185,9 @@ public class AdminTests(SiteFixture site)
         Assert.Contains("<dd>SITE-1</dd>", vendor.Get("/MIRINIA_PROD/admin/Setup.aspx?view=site").Body);
 
         site.AddUser("setup.plain@test.example", 5);
-        Assert.Equal("/admin", SignIn("setup.plain@test.example").Get("/MIRINIA_PROD/admin/Setup.aspx?view=site").Location);
+        Page plain = SignIn("setup.plain@test.example").Get("/MIRINIA_PROD/admin/Setup.aspx?view=site");
+        Assert.Equal("/admin", plain.Location);
+        Assert.DoesNotContain("SITE-1", plain.Body);
     }
 
     [Fact]

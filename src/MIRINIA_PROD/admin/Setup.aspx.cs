@@ -20,7 +20,7 @@ public partial class Admin_Setup : System.Web.UI.Page
                 if (!Page.IsPostBack)
                 {
                     oUser user = (oUser)Session["user"];
-                    if (!user.isSetup) Response.Redirect("/admin", false);
+                    if (!user.isSetup) Response.Redirect("/admin");
                     //Process querystring for panel
                     if (Request.QueryString["view"] != null)
                     {

@@ -16,7 +16,7 @@ public partial class Administration : System.Web.UI.MasterPage
         try
         {
             if (!utils.verifySession("user"))
-                Response.Redirect("/admin", false);
+                Response.Redirect("/admin");
         }
         catch (Exception exc)
         {
