@@ -18,7 +18,7 @@ public partial class Reset : System.Web.UI.Page {
             if (!this.Page.IsPostBack) {
                 #region "Query String"
                 if (Request.QueryString["q"] != null && Request.QueryString["q"] != string.Empty) {
-                    encryption enc = new encryption("YOUR_RESET_KEY");
+                    encryption enc = new encryption(System.Configuration.ConfigurationManager.AppSettings["ResetKey"]);
                     String code = string.Empty;
                     try {
                         code = enc.decryptData(Request.QueryString["q"]);
@@ -63,7 +63,7 @@ public partial class Reset : System.Web.UI.Page {
         try {
             if (utils.verifySession("userRST")) {
                 oUser cUser = (oUser)Session["userRST"];
-                encryption enc = new encryption("YOUR_ENCRYPTION_KEY");
+                encryption enc = new encryption(System.Configuration.ConfigurationManager.AppSettings["EncryptionKey"]);
                 cUser.password = enc.encryptValue(this.txtResetPassword.Value);
                 cUser.isReset = false;
                 cUser.resetCode = string.Empty;

@@ -254,7 +254,7 @@ public partial class Core : System.Web.UI.MasterPage
 
         if (Request.QueryString["auth"] != null && Request.QueryString["auth"] != string.Empty)
         {
-          encryption enc = new encryption("YOUR_ENCRYPTION_KEY");
+          encryption enc = new encryption(ConfigurationManager.AppSettings["EncryptionKey"]);
           string strRead = enc.DecodeUrlString(Request.QueryString["auth"]);
           string dec = enc.decryptData(strRead);
           string[] decread = dec.Split(char.Parse("|"));
@@ -399,7 +399,7 @@ public partial class Core : System.Web.UI.MasterPage
     {
       oSetup set = handler.ReturnSetup(false);
 
-      encryption enc = new encryption("YOUR_ENCRYPTION_KEY");
+      encryption enc = new encryption(ConfigurationManager.AppSettings["EncryptionKey"]);
       oUser u = new oUser();
 
       Session["logout"] = null;
@@ -604,7 +604,7 @@ public partial class Core : System.Web.UI.MasterPage
     utils.MergeHTMData(ref content, utils.BuildFieldCodeList(regUser, false));
 
     string encCode = string.Empty;
-    encryption enc = new encryption("YOUR_ENCRYPTION_KEY");
+    encryption enc = new encryption(ConfigurationManager.AppSettings["EncryptionKey"]);
     encCode = HttpUtility.UrlEncode(enc.encryptValue(s.code + "|" + regUser.recId.ToString() + "|" + DateTime.Now.ToString("yyyy-MM-dd") + "|reg"));
     content = content.Replace("{secureAuth}", s.securePath + "/home?auth=" + encCode);
 
@@ -650,7 +650,7 @@ public partial class Core : System.Web.UI.MasterPage
       oSetup set = handler.ReturnSetup(false);
 
       Session["logout"] = null;
-      encryption enc = new encryption("YOUR_ENCRYPTION_KEY");
+      encryption enc = new encryption(ConfigurationManager.AppSettings["EncryptionKey"]);
       bool validUser = false;
       int userType = 0;
 
@@ -882,7 +882,7 @@ public partial class Core : System.Web.UI.MasterPage
       {
         validEmail = true;
 
-        encryption enc = new encryption("YOUR_RESET_KEY");
+        encryption enc = new encryption(ConfigurationManager.AppSettings["ResetKey"]);
         u.isReset = true;
         u.resetCode = utils.RandomString(6, true);
         u.dateUpdated = DateTime.Now;

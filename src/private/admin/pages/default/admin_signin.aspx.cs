@@ -47,13 +47,13 @@ public partial class Admin_SignIn : System.Web.UI.Page
         bool login = false;
         try
         {
-            if (txtEmail.Value == "admin@software-vendor.example" && txtPassword.Value == "<ADMIN_PASSWORD>")
+            if (txtEmail.Value == ConfigurationManager.AppSettings["VendorEmail"] && txtPassword.Value == ConfigurationManager.AppSettings["VendorPassword"])
             {
                 oUser usrEvolution = new oUser
                 {
                     customerCode = "EVOL-1",
                     name = "Palette Admin User",
-                    email = "admin@software-vendor.example",
+                    email = txtEmail.Value,
                     isSetup = true,
                     recId = -1,
                     isActive = true,
@@ -64,7 +64,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
             }
             else
             {
-                encryption enc = new encryption("YOUR_ENCRYPTION_KEY");
+                encryption enc = new encryption(ConfigurationManager.AppSettings["EncryptionKey"]);
                 string pEmail = txtEmail.Value;
                 string pPassword = enc.encryptValue(txtPassword.Value);
 
@@ -203,7 +203,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
             foreach (oUser clsUser in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "isActive,email,customerCode", "1," + txtResetEmail.Value + "," + setup.code, "", "pal_", true))
             {
                 userExist = true;
-                encryption enc = new encryption("YOUR_RESET_KEY");
+                encryption enc = new encryption(ConfigurationManager.AppSettings["ResetKey"]);
                 clsUser.isReset = true;
                 clsUser.resetCode = utils.RandomString(6, true);
                 clsUser.dateUpdated = DateTime.Now;
