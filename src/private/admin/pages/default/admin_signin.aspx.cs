@@ -173,7 +173,8 @@ public partial class Admin_SignIn : System.Web.UI.Page
         }
         catch (Exception exc)
         {
-            return exc.Message;
+            exception.HandleException("SignIn:", MethodBase.GetCurrentMethod().Name, exc, HttpContext.Current.Session["user"], true);
+            return "/error";
         }
     }
 
