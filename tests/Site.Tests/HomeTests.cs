@@ -13,7 +13,7 @@ public class HomeTests(SiteFixture site)
             ('Home Welcome', '<p>Welcome to {WebAddress}</p><img src=""{Image Shoulder Conditions}"">', 1, 1),
             ('Home Hidden', '<p>Not active</p>', 0, 2);
           INSERT INTO pal_Gallery (title, fileName, pictureTypeId, isActive) VALUES ('Home Shoulder Conditions', 'shoulder.jpg', 1, 1);
-          INSERT INTO pal_Banner (bannerTypeId, fileName, caption, isActive, sequence) VALUES (1, 'second.jpg', 'Second', 1, 2), (1, 'first.jpg', 'First', 1, 1);
+          INSERT INTO pal_Banner (bannerTypeId, fileName, caption, isActive, sequence) VALUES (1, 'second.jpg', 'Salt & Pepper', 1, 2), (1, 'first.jpg', 'First', 1, 1);
           INSERT INTO pal_Promotion (recId, caption, layoutTypeId, isActive, showOnHome, startDate, endDate) VALUES
             (901, 'Column promo', 1, 1, 1, '2000-01-01 00:00:00', '2999-01-01 00:00:00'),
             (902, 'Row promo', 2, 1, 1, '2000-01-01 00:00:00', '2999-01-01 00:00:00'),
@@ -25,6 +25,7 @@ public class HomeTests(SiteFixture site)
             Assert.Contains("<p>Welcome to http://localhost:8080</p><img src=\"upload/gallery/image/Home/shoulder.jpg\">", body);
             Assert.DoesNotContain("Not active", body);
             Assert.Matches("class=\"item active\"><img src=\"/upload/banner/first.jpg\"[^>]*><div class=\"carousel-caption\">First</div></div><div class=\"item\"><img src=\"/upload/banner/second.jpg\"", body);
+            Assert.Contains("<div class=\"carousel-caption\">Salt &amp; Pepper</div>", body);
             Assert.Contains("<h3>Column promo</h3>", body);
             Assert.Contains("<div class=\"col-md-12\">\r\n<img src=\"/upload/promotion/col-a.jpg\"".Replace("\r\n", Environment.NewLine), body.Replace("\r\n", Environment.NewLine));
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(body, "<div class=\"col-md-6\">\\s*<img src=\"/upload/promotion/row-").Count);

@@ -47,7 +47,7 @@ namespace framework_business
                 indicators.Append("<li data-target=\"#" + carouselId + "\" data-slide-to=\"" + index + "\" class=\"" + active.Trim() + "\"></li>");
                 items.Append("<div class=\"item" + active + "\"><img src=\"/upload/banner/" + b.fileName + "\" alt=\"" + HttpUtility.HtmlAttributeEncode(b.caption) + "\">");
                 if (showCaptions && b.caption != string.Empty)
-                    items.Append("<div class=\"carousel-caption\">" + b.caption + "</div>");
+                    items.Append("<div class=\"carousel-caption\">" + HttpUtility.HtmlEncode(b.caption) + "</div>");
                 items.Append("</div>");
                 index++;
             }
