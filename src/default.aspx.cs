@@ -91,7 +91,7 @@ public partial class _Default : System.Web.UI.Page {
                 contentHomeTop = contentHomeTop.Replace("{Image Publications Testimonials}", imagePublicationsTestimonials);
                 #endregion
 
-                this.lblHomeContent.Text = contentHome;
+                this.lblHomeContent.Text = contentHomeTop + contentHome;
 
                 SetHomePromotions();
             }
@@ -175,7 +175,7 @@ public partial class _Default : System.Web.UI.Page {
         try {
             #region Tmp Snap Shot
             Int32 canvasId = -1;
-            String tmpSnapName = "canvas" + canvasId.ToString() + "_tmp" + DateTime.Now.ToString("yyyyMMddhhmmssff");
+            String tmpSnapName = "canvas" + canvasId.ToString() + "_tmp" + DateTime.Now.ToString("yyyyMMddHHmmssff");
             Session["overlaySnapshotName"] = tmpSnapName;
             Session["overlayCanvasId"] = canvasId;
             ScriptManager.RegisterStartupScript(this.Page, this.Page.GetType(), "myHomeSnap", "CaptureSnapshot('" + tmpSnapName + "');", true);
