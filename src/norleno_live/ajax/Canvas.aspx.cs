@@ -221,16 +221,16 @@ public partial class Canvas : System.Web.UI.Page
     }
 
     [System.Web.Services.WebMethod]
-    public string GetUserControl(string blah)
+    public static string GetUserControl(string blah)
     {
         string html = string.Empty;
 
-        if (Session["ajuc"] != null)
+        if (HttpContext.Current.Session["ajuc"] != null)
         {
             try
             {
                 Page page = new Page();
-                ISurfaceBase userControl = (ISurfaceBase)Session["ajuc"];
+                ISurfaceBase userControl = (ISurfaceBase)HttpContext.Current.Session["ajuc"];
                 HtmlForm _hf = new HtmlForm();
                 _hf.Controls.Add((Control)userControl);
                 page.Controls.Add(_hf);
@@ -239,7 +239,7 @@ public partial class Canvas : System.Web.UI.Page
                 StringBuilder stringBuilder = writer.GetStringBuilder();
                 string controlHtml = stringBuilder.ToString();
                 html = controlHtml;
-                Session["ajuc"] = null;
+                HttpContext.Current.Session["ajuc"] = null;
             }
             catch (Exception ex)
             {
@@ -255,7 +255,7 @@ public partial class Canvas : System.Web.UI.Page
     {
         try
         {
-            string pathMain = HttpContext.Current.Server.MapPath(taskImagePath) + filename + ".png";
+            string pathMain = HttpContext.Current.Server.MapPath(taskImagePath) + Path.GetFileName(filename) + ".png";
             //Convert Base64 Encoded string to Byte Array.
             using (FileStream fs = new FileStream(pathMain, FileMode.Create))
             {
@@ -407,9 +407,9 @@ public partial class Canvas : System.Web.UI.Page
 
             return _parts;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            return ex.Message;
+            throw;
         }
     }
 
@@ -441,9 +441,9 @@ public partial class Canvas : System.Web.UI.Page
 
             return _parts;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            return ex.Message;
+            throw;
         }
     }
 
@@ -453,7 +453,7 @@ public partial class Canvas : System.Web.UI.Page
     {
         try
         {
-            string pathMain = HttpContext.Current.Server.MapPath(taskImagePath) + Filename;
+            string pathMain = HttpContext.Current.Server.MapPath(taskImagePath) + Path.GetFileName(Filename);
             //Convert the data URL's Base64 part to Byte Array.
             byte[] data = Convert.FromBase64String(Url.Substring(Url.IndexOf(",") + 1));
             using (FileStream fs = new FileStream(pathMain, FileMode.Create))
@@ -468,6 +468,7 @@ public partial class Canvas : System.Web.UI.Page
         catch (Exception ex)
         {
             framework_library.exception.HandleException("Canvas:", "SaveAudio", ex, "", true);
+            throw;
         }
     }
 
