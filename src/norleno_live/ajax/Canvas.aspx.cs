@@ -140,7 +140,7 @@ public partial class Canvas : System.Web.UI.Page
             {
                 throw new Exception("CanvasId could not be determined.");
             }
-            string _name = "canvas" + _canvasId + "_tmp" + DateTime.Now.ToString("yyyyMMddhhmmssff");
+            string _name = "canvas" + _canvasId + "_tmp" + DateTime.Now.ToString("yyyyMMddHHmmssff");
             Session["overlaySnapshotName"] = _name;
             Session["overlayCanvasId"] = _canvasId;
             Session["overlaySnapshotId"] = 0;
