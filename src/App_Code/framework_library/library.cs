@@ -145,16 +145,18 @@ namespace framework_library
                     if (!string.IsNullOrEmpty(email.bccAddress))
                         message.Bcc.Add(email.bccAddress);
 
-                    SmtpClient client = new SmtpClient();
-                    SmtpSection smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
-                    string pickup = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
-                    if (smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory && !string.IsNullOrEmpty(pickup))
+                    using (SmtpClient client = new SmtpClient())
                     {
-                        client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
-                        client.PickupDirectoryLocation = pickup.StartsWith("~") ? HostingEnvironment.MapPath(pickup) : pickup;
-                        utils.validateFolder(client.PickupDirectoryLocation);
+                        SmtpSection smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                        string pickup = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                        if (smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory && !string.IsNullOrEmpty(pickup))
+                        {
+                            client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                            client.PickupDirectoryLocation = pickup.StartsWith("~") ? HostingEnvironment.MapPath(pickup) : pickup;
+                            utils.validateFolder(client.PickupDirectoryLocation);
+                        }
+                        client.Send(message);
                     }
-                    client.Send(message);
                 }
                 return true;
             }
