@@ -32,7 +32,7 @@ public class CanvasTests(SiteFixture site)
         site.Sql("INSERT INTO pal_Canvas (name, isActive, surfaceId) VALUES ('OffApp', 0, 0)");
 
         string body = site.NewClient().Get("/pages/openapp").Body;
-        Assert.Matches("id=\"[^\"]*divCanvanHeading\"[^>]*>OpenApp</div>", body);
+        Assert.Matches("id=\"[^\"]*divCanvasHeading\"[^>]*>OpenApp</div>", body);
         Assert.Matches(@"<title>\s*OpenApp title\s*</title>", body);
         Assert.Contains("name=\"keywords\" content=\"OpenApp words\"", body);
         Assert.Contains("url: '/canvas.aspx/LoadUserControl'", body);
@@ -41,7 +41,7 @@ public class CanvasTests(SiteFixture site)
         Assert.Contains("<asp:CheckBox ID=\"fOk\" runat=\"server\" />", control);
 
         body = site.NewClient().Get("/pages/OffApp").Body;
-        Assert.Matches("divCanvanHeading\"[^>]*></div>", body);
+        Assert.Matches("divCanvasHeading\"[^>]*></div>", body);
         Assert.DoesNotContain("url: '/canvas.aspx/LoadUserControl'", body);
     }
 

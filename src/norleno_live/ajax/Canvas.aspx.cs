@@ -92,7 +92,7 @@ public partial class Canvas : System.Web.UI.Page
                 foreach (oCanvas _canvas in _canvases)
                 {
                     CanvasId = _canvas.recId;
-                    divCanvanHeading.InnerText = _canvas.name;
+                    divCanvasHeading.InnerText = _canvas.name;
 
                     ArrayList _surfaces = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurface), "recId", _canvas.surfaceId.ToString());
                     foreach (oSurface _surface in _surfaces)
@@ -145,8 +145,8 @@ public partial class Canvas : System.Web.UI.Page
             Session["overlayCanvasId"] = _canvasId;
             Session["overlaySnapshotId"] = 0;
 
-            divCanvanHeading.Attributes.Remove("class");
-            divCanvanHeading.Attributes.Add("class", "canvasHeadingTask text-center canvasHeading");
+            divCanvasHeading.Attributes.Remove("class");
+            divCanvasHeading.Attributes.Add("class", "canvasHeadingTask text-center canvasHeading");
 
             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "myCanvasSnap", "CaptureSnapshot('" + _name + "');", true);
 
