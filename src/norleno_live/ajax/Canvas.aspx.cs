@@ -236,9 +236,7 @@ public partial class Canvas : System.Web.UI.Page
                 page.Controls.Add(_hf);
                 StringWriter writer = new StringWriter();
                 HttpContext.Current.Server.Execute(page, writer, false);
-                StringBuilder stringBuilder = writer.GetStringBuilder();
-                string controlHtml = stringBuilder.ToString();
-                html = controlHtml;
+                html = writer.ToString();
                 HttpContext.Current.Session["ajuc"] = null;
             }
             catch (Exception ex)
@@ -284,7 +282,7 @@ public partial class Canvas : System.Web.UI.Page
             if (framework_library.utils.verifySession("InlineApp") && framework_library.utils.verifySession("user"))
             {
                 oUser _user = (oUser)HttpContext.Current.Session["user"];
-                if (!(_user.userType <= 2 || _user.userType == 5) || (_user.mimicUserType > 2 && _user.userType == 5))
+                if (!(_user.userType <= (int)pNums.UserType.Patient || _user.userType == (int)pNums.UserType.SuperAdmin) || (_user.mimicUserType > (int)pNums.UserType.Patient && _user.userType == (int)pNums.UserType.SuperAdmin))
                 {
                     oSurface _surface = (oSurface)HttpContext.Current.Session["InlineApp"];
 
@@ -295,7 +293,6 @@ public partial class Canvas : System.Web.UI.Page
                     foreach (string tb in TbIds)
                     {
                         _sequence = _sequence + 1;
-                        _tables = new ArrayList();
                         string _id = tb.Substring(tb.IndexOf("_li_f") + 5);
                         _tables = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", _surface.recId.ToString() + "," + _id);
                         foreach (oSurfaceField _field in _tables)
@@ -311,7 +308,6 @@ public partial class Canvas : System.Web.UI.Page
                     foreach (string gp in GrpIds)
                     {
                         _sequence = _sequence + 1;
-                        _groups = new ArrayList();
                         string _id = gp.Replace("gsrt", "");
                         _groups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", _surface.recId.ToString() + "," + _id);
                         foreach (oSurfaceField _field in _groups)
@@ -328,7 +324,6 @@ public partial class Canvas : System.Web.UI.Page
                     foreach (string i in Ids)
                     {
                         string _internalParentId = PIds[_sequence].Replace("tog", "");
-                        ArrayList _fields = new ArrayList();
                         string _id = i.Substring(i.IndexOf("_srt") + 4);
                         if (_internalParentId != _old)
                             _internalSequence = 0;
@@ -336,11 +331,10 @@ public partial class Canvas : System.Web.UI.Page
                         _sequence = _sequence + 1;
                         _internalSequence = _internalSequence + 1;
 
-                        _fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", _surface.recId.ToString() + "," + _id);
+                        ArrayList _fields = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", _surface.recId.ToString() + "," + _id);
                         foreach (oSurfaceField _field in _fields)
                         {
                             _field.sequence = _internalSequence;
-                            _groups = new ArrayList();
                             _groups = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", _surface.recId.ToString() + "," + _internalParentId);
                             foreach (oSurfaceField _group in _groups)
                             {
@@ -483,10 +477,10 @@ public partial class Canvas : System.Web.UI.Page
 
         string _sql = "SELECT recId, name + ' ' + surname AS [user]  FROM pal_User ";
         _sql += "WHERE customerCode = '" + code + "' AND ((surname LIKE '%" + _prefix + "%') OR (name LIKE '%" + _prefix + "%') OR (email LIKE '%" + _prefix + "%')) ";
-        DataTable _dtAddresses = xData.GetCustomTypedTable(_sql);
-        foreach (DataRow _drAddress in _dtAddresses.Rows)
+        DataTable _dtUsers = xData.GetCustomTypedTable(_sql);
+        foreach (DataRow _drUser in _dtUsers.Rows)
         {
-            _results.Add(string.Format("{0}-{1}", _drAddress["user"].ToString(), _drAddress["recId"].ToString()));
+            _results.Add(string.Format("{0}-{1}", _drUser["user"].ToString(), _drUser["recId"].ToString()));
         }
         return _results.ToArray();
     }
@@ -542,14 +536,7 @@ public partial class Canvas : System.Web.UI.Page
             result.recordsTotal = _totalCount;
             result.recordsFiltered = xData.GetSurfaceDataPaged(_surfaceId, 0, -1, string.Empty, _searchValue, handler.ReturnUser().recId, _itemId, _itemsList).Rows.Count;
 
-            List<string> columnNames = new List<string>();
-            foreach (DataColumn dc in _dtSurface.Columns)
-            {
-                columnNames.Add(dc.ColumnName);
-            }
-            List<List<string>> _lists = new List<List<string>>();
-            _lists = handler.ConvertTableToStringLists(_dtSurface);
-            result.data = _lists;
+            result.data = handler.ConvertTableToStringLists(_dtSurface);
 
             SendResponse(HttpContext.Current.Response, result);
         }
