@@ -79,7 +79,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
                     }
                     else if (clsUser.customerCode == "EVOL-1")
                     {
-                        Session["user"] = clsUser; ;
+                        Session["user"] = clsUser;
                         login = true;
                         break;
                     }
@@ -106,9 +106,9 @@ public partial class Admin_SignIn : System.Web.UI.Page
     {
         pnlResult.Visible = false;
 
-        oSetup cloudStorage = handler.ReturnSetup(false);
+        oSetup setup = handler.ReturnSetup(false);
 
-        if (!cloudStorage.isWebsite)
+        if (!setup.isWebsite)
         {
             return "/home";
         }
@@ -156,9 +156,9 @@ public partial class Admin_SignIn : System.Web.UI.Page
                 else
                     objGProfile.recId = xData.SaveTyped("recId", typeof(oGoogleUser), objGProfile, "pal_", true);
 
-                oSetup cloudStorage = handler.ReturnSetup(false);
+                oSetup setup = handler.ReturnSetup(false);
 
-                if (!cloudStorage.isWebsite)
+                if (!setup.isWebsite)
                 {
                     redirectPath = "/home";
                 }
@@ -196,7 +196,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
 
     protected void btnReset_Click(object sender, EventArgs e)
     {
-        string encRecId = string.Empty;
+        string encCode = string.Empty;
         bool userExist = false;
         try
         {
@@ -210,7 +210,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
                 clsUser.dateUpdated = DateTime.Now;
                 if (xData.UpdateTyped("recId", clsUser.recId.ToString(), typeof(oUser), clsUser, "pal_", true))
                 {
-                    encRecId = HttpUtility.UrlEncode(enc.encryptValue(clsUser.resetCode));
+                    encCode = HttpUtility.UrlEncode(enc.encryptValue(clsUser.resetCode));
 
                     //send email
                     oEmail email = new oEmail();
@@ -229,7 +229,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
                     template = template.Replace("src=\"/images", "src=\"" + ConfigurationManager.AppSettings["WebAddy"] + "/images");
                     template = template.Replace("{WebAddress}", ConfigurationManager.AppSettings["WebAddy"]);
 
-                    template = template.Replace("{encCode}", encRecId);
+                    template = template.Replace("{encCode}", encCode);
                     oSetup cnSetup = handler.ReturnSetup(false);
                     email.fromAddress = cnSetup.communicationEmail;
                     email.toAddress = clsUser.email;
