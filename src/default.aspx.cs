@@ -115,10 +115,10 @@ public partial class _Default : System.Web.UI.Page {
         }
     }
     private void SetHomePromotions() {
-        PlaceHolder lblHtmlPromotion = this.plcPromotion;
+        PlaceHolder plcHtmlPromotion = this.plcPromotion;
         Panel pnlHtmlPromotion = this.pnlPromotion;
 
-        if (lblHtmlPromotion != null && pnlHtmlPromotion != null) {
+        if (plcHtmlPromotion != null && pnlHtmlPromotion != null) {
             ArrayList aPromotions = xData.GetTypedByCriteriaSpecific("recId", typeof(oPromotion), "isActive,showOnHome,startDate,endDate", "1,1,~<=" + DateTime.Now.ToShortDateString() + ",~>=" + DateTime.Now.ToShortDateString(), "endDate", "pal_", false);
             foreach (oPromotion oPromo in aPromotions) {
                 StringBuilder sb = new StringBuilder();
@@ -161,10 +161,10 @@ public partial class _Default : System.Web.UI.Page {
                     }
                 }
 
-               lblHtmlPromotion.Controls.Add(new LiteralControl(sb.ToString()));
+               plcHtmlPromotion.Controls.Add(new LiteralControl(sb.ToString()));
             }
 
-            if (lblHtmlPromotion.Controls.Count > 0) {
+            if (plcHtmlPromotion.Controls.Count > 0) {
                 pnlHtmlPromotion.Visible = true;
             }
         }

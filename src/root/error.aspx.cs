@@ -14,9 +14,9 @@ public partial class Error : System.Web.UI.Page
         if (System.Diagnostics.Debugger.IsAttached)
         {
             ArrayList errors = framework_business.xData.GetTypedByCriteriaSpecific("recId", typeof(oExceptions), "", "", "recId DESC");
-            foreach (oExceptions ai in errors)
+            foreach (oExceptions latest in errors)
             {
-                lblException.Text = ai.Exception;
+                lblException.Text = latest.Exception;
                 break;
             }
         }

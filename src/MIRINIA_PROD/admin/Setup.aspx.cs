@@ -24,7 +24,7 @@ public partial class Admin_Setup : System.Web.UI.Page
                     //Process querystring for panel
                     if (Request.QueryString["view"] != null)
                     {
-                        String tpanel = Request.QueryString["view"].ToString();
+                        String tpanel = Request.QueryString["view"];
                         dynamic setupControl = setup1;
                         setupControl.ActivePanel = tpanel;
                         setupControl.ReloadControl();

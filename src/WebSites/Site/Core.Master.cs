@@ -690,7 +690,7 @@ public partial class Core : System.Web.UI.MasterPage
 
       if (validUser)
       {
-        if (set.code == "SHOU-1" && ConfigurationManager.AppSettings["MonthEndUser"] != null && System.Configuration.ConfigurationManager.AppSettings["MonthEndUser"].ToString().ToUpper() == email.ToUpper())
+        if (set.code == "SHOU-1" && ConfigurationManager.AppSettings["MonthEndUser"] != null && ConfigurationManager.AppSettings["MonthEndUser"].ToUpper() == email.ToUpper())
         {
           object ctrl = this.FindControl("navigation1");
 

@@ -20,8 +20,7 @@ public partial class Medical_Practices : System.Web.UI.Page
             }
             else
             {
-                bool allowTo = handler.ValidatePermission(Page.AppRelativeVirtualPath);
-                if (!allowTo)
+                if (!handler.ValidatePermission(Page.AppRelativeVirtualPath))
                     Response.Redirect("Admin.aspx");
             }
         }
