@@ -27,7 +27,7 @@ public class PublicSiteTests(SiteFixture site)
             Client c = site.NewClient();
             Page page = Register(c, "ann@reg.example", ("chkSubscribe", "on"), ("chkSubscribeSMS", "on"));
             Assert.Equal("/pages/welcome", page.Location);
-            Assert.Equal($"SITE-1|1|1|{SiteFixture.SecretHash}", site.Sql("SELECT customerCode, userType, isActive, password FROM pal_User WHERE email = 'ann@reg.example'"));
+            Assert.Equal($"SITE-1|1|1|{SiteFixture.SecretCipher}", site.Sql("SELECT customerCode, userType, isActive, password FROM pal_User WHERE email = 'ann@reg.example'"));
             Assert.Equal("1|1", site.Sql("SELECT (SELECT isActive FROM pal_Subscriber WHERE email = 'ann@reg.example'), (SELECT isActive FROM pal_SubscriberSMS WHERE mobile = '0821112222')"));
             Assert.Contains("Dear Ann", Assert.Single(site.Mails("To: ann@reg.example")));
 

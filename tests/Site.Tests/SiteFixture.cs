@@ -44,14 +44,14 @@ public sealed class SiteFixture : IDisposable
     }
 
     /// <summary>The password "secret" as the site stores it (encrypted with the site's password key).</summary>
-    public const string SecretHash = "d18fkNksQtQpFxz3x964LQ==";
+    public const string SecretCipher = "d18fkNksQtQpFxz3x964LQ==";
 
     public Client NewClient() => new Client(this);
 
     /// <summary>Makes an active user whose password is "secret" and returns its id.</summary>
     public int AddUser(string email, int userType, string code = "SITE-1")
     {
-        Sql($"INSERT INTO pal_User (customerCode, userType, name, surname, email, password, isActive) VALUES ('{code}', {userType}, 'Test', 'User', '{email}', '{SecretHash}', 1)");
+        Sql($"INSERT INTO pal_User (customerCode, userType, name, surname, email, password, isActive) VALUES ('{code}', {userType}, 'Test', 'User', '{email}', '{SecretCipher}', 1)");
         return int.Parse(Sql($"SELECT max(recId) FROM pal_User WHERE email = '{email}'"));
     }
 
