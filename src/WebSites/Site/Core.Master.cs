@@ -908,14 +908,12 @@ public partial class Core : System.Web.UI.MasterPage
           content = content.Replace("{WebAddress}", ConfigurationManager.AppSettings["WebAddy"]);
           content = content.Replace("{encCode}", encCode);
 
-          oSetup s = handler.ReturnSetup(false);
-
-          em.fromAddress = s.communicationEmail;
+          em.fromAddress = su.communicationEmail;
           em.toAddress = u.email;
           em.Body = content;
           em.Subject = ConfigurationManager.AppSettings["subject"].Replace("{content}", subject);
 
-          if (communication.SendAnEmail(em, s.sendingEmailName))
+          if (communication.SendAnEmail(em, su.sendingEmailName))
           {
             lblResultReset.Visible = true;
             lblResultReset.Text = "Success, we have sent you further instructions.";

@@ -289,12 +289,11 @@ public partial class Canvas : System.Web.UI.Page
                     ArrayList _collection = new ArrayList();
 
                     int _sequence = 0;
-                    ArrayList _tables = new ArrayList();
                     foreach (string tb in TbIds)
                     {
                         _sequence = _sequence + 1;
                         string _id = tb.Substring(tb.IndexOf("_li_f") + 5);
-                        _tables = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", _surface.recId.ToString() + "," + _id);
+                        ArrayList _tables = xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldName", _surface.recId.ToString() + "," + _id);
                         foreach (oSurfaceField _field in _tables)
                         {
                             _field.sequence = _sequence;

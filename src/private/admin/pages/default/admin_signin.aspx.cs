@@ -156,9 +156,7 @@ public partial class Admin_SignIn : System.Web.UI.Page
                 else
                     objGProfile.recId = xData.SaveTyped("recId", typeof(oGoogleUser), objGProfile, "pal_", true);
 
-                oSetup setup = handler.ReturnSetup(false);
-
-                if (!setup.isWebsite)
+                if (!cnSetup.isWebsite)
                 {
                     redirectPath = "/home";
                 }
@@ -230,12 +228,11 @@ public partial class Admin_SignIn : System.Web.UI.Page
                     template = template.Replace("{WebAddress}", ConfigurationManager.AppSettings["WebAddy"]);
 
                     template = template.Replace("{encCode}", encCode);
-                    oSetup cnSetup = handler.ReturnSetup(false);
-                    email.fromAddress = cnSetup.communicationEmail;
+                    email.fromAddress = setup.communicationEmail;
                     email.toAddress = clsUser.email;
                     email.Body = template;
                     email.Subject = ConfigurationManager.AppSettings["subject"].Replace("{content}", templateName);
-                    if (communication.SendAnEmail(email, cnSetup.sendingEmailName))
+                    if (communication.SendAnEmail(email, setup.sendingEmailName))
                     {
                         lblResultReset.Visible = true;
                         lblResultReset.Text = "Success: We have sent you further instructions.";
